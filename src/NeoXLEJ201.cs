@@ -284,7 +284,7 @@ namespace Modules.NEO
         /// <param name="orderRead">Считываемая посылка</param>
         /// <param name="resultAction">Обработка результата</param>
         /// <returns>Считанная таблица</returns>
-        protected DataTable ReadFromList(DataTable table, string orderRead, Action<List<IList<object>>, List<IList<object>>> resultAction)
+        protected DataTable ReadFromList(DataTable table, string orderRead, Action<List<IList<object>>, List<IList<object>>> resultAction = null)
         {
             // Получить список имён
             string orderWrapperRead = orderRead.Replace("Get", "sList");
