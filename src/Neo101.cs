@@ -378,13 +378,13 @@ namespace Modules.NEO
 
         protected virtual IList<object> WritePortCfgRow(DataRow row, IList<object> list)
         {
-            // Column 2 is not sent. Column 9 follows only when column 1 is 5.
+            // Column 2 is not sent. Column 9 follows only when the port type in column 0 is 5.
             row.CopyToList(0, list, 2);
             row.CopyToList(3, list, 6);
 
             if (row.Table.Columns.Count > 9)
             {
-                int typ = Convert.ToInt32(row[1]);
+                int typ = Convert.ToInt32(row[0]);
                 if (typ == 5)
                     row.CopyToList(9, list, 1);
             }
