@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Communication.Core;
 using Modules.Core;
 using Stubs;
@@ -54,6 +55,22 @@ namespace Tests
             foreach (object[] record in records)
                 register.Records[order].Add(new List<object>(record));
             return register;
+        }
+
+        /// <summary>
+        /// Each row's values, joined by spaces.
+        /// </summary>
+        public static string[] Lines(DataTable table)
+        {
+            return table.Rows.Cast<DataRow>().Select(row => String.Join(" ", row.ItemArray)).ToArray();
+        }
+
+        /// <summary>
+        /// Each record the register holds under the order, joined by spaces.
+        /// </summary>
+        public static string[] Lines(Register register, string order)
+        {
+            return register.Records[order].Select(record => String.Join(" ", record)).ToArray();
         }
 
         /// <summary>

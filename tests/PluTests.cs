@@ -31,16 +31,6 @@ namespace Tests
             return new object[] { id, "PLU" + id, barcode, 3.5, type, 0.0, 0, 1, 0, 1, ptu, 0, false, 0 };
         }
 
-        private static string[] Lines(DataTable table)
-        {
-            return table.Rows.Cast<DataRow>().Select(row => String.Join(" ", row.ItemArray)).ToArray();
-        }
-
-        private static string[] Lines(Register register, string order)
-        {
-            return register.Records[order].Select(record => String.Join(" ", record)).ToArray();
-        }
-
         [Fact]
         public void ReadsPlusWithTheirBarcodesAndSets()
         {

@@ -85,7 +85,7 @@ namespace Tests
             Assert.True(keys.Rows[0].IsNull(16));
             Assert.Equal(new object[] { 6, 2.0, 1 }, keys.Rows[1].ItemArray.Skip(7).Take(3));
             Assert.Equal(new[] { "100 2 10 1.5 3", "7113 3", "702 4 0 2 5 10 20", "706 5 2 5 0" },
-                register.Records["keysSend"].Select(record => String.Join(" ", record)));
+                Lines(register, "keysSend"));
         }
 
         [Fact]
@@ -100,7 +100,7 @@ namespace Tests
 
             Module<Bingo401>(document, register).SendAll(document, "payForms");
 
-            Assert.Equal(new[] { "1 GOTÓWKA 50 1 0 0", "2 Karta 0 13 1 2" }, register.Records["payFormsSend"].Select(record => String.Join(" ", record)));
+            Assert.Equal(new[] { "1 GOTÓWKA 50 1 0 0", "2 Karta 0 13 1 2" }, Lines(register, "payFormsSend"));
             Assert.Equal(3, document.Tables["payForms"].Rows.Count);
         }
 
@@ -112,12 +112,12 @@ namespace Tests
             Register register = Register("portParamsGet", new object[] { 5, 1, 2, 3, 4, 5, 6, 7, 8, 9 });
             Combo101 combo = Module<Combo101>(document, register);
             combo.SendAll(document, "portParams");
-            string sent = String.Join(" ", register.Records["portParamsSend"][0]);
+            string[] sent = Lines(register, "portParamsSend");
 
             combo.SendAll(combo.GetAll(document, "portParams"), "portParams");
 
-            Assert.Equal("1 5 3 4 5 6 7 8", sent);
-            Assert.Equal("5 1 3 4 5 6 7 8 9", String.Join(" ", register.Records["portParamsSend"][0]));
+            Assert.Equal(new[] { "1 5 3 4 5 6 7 8" }, sent);
+            Assert.Equal(new[] { "5 1 3 4 5 6 7 8 9" }, Lines(register, "portParamsSend"));
         }
 
         [Fact]
@@ -170,7 +170,7 @@ namespace Tests
             Assert.Equal(new object[] { 0, 1, 0, "RABAT", 0, 16, 5.0 }, read.Rows[0].ItemArray.Take(7));
             Assert.Equal(new object[] { 1.5, 2.5 }, read.Rows[1].ItemArray.Skip(7).Take(2));
             Assert.Equal(new[] { "0 1 RABAT True True 5 True False", "0 3 KWOTA 1.5 2.5 False True" },
-                register.Records["discountsSend"].Select(record => String.Join(" ", record)));
+                Lines(register, "discountsSend"));
         }
 
         [Fact]
@@ -190,7 +190,7 @@ namespace Tests
             DataTable cards = revo.GetAll(document, "discntCardAuthCfg").Tables[0];
 
             Assert.Equal(new[] { "a", "b" }, port.Asked["pcconnParamsGet"].Select(names => names.Single()));
-            Assert.Equal(new[] { "a 1", "b 2" }, pcconn.Rows.Cast<DataRow>().Select(row => String.Join(" ", row.ItemArray)));
+            Assert.Equal(new[] { "a 1", "b 2" }, Lines(pcconn));
             Assert.Equal(new object[] { "k", 7 }, cards.Rows[0].ItemArray);
         }
 
@@ -226,7 +226,7 @@ namespace Tests
 
             Assert.Equal(new object[] { 1, 2, 3, 4, 5, 6, DBNull.Value, DBNull.Value }, status.ItemArray);
             Assert.Equal(new object[] { 1, 2, 3, 4, 5, 6, 7 }, display.Tables[0].Rows[0].ItemArray);
-            Assert.Equal(new[] { "1 2 3 4", "5 6 7" }, register.Records["displayParamsSend"].Select(record => String.Join(" ", record)));
+            Assert.Equal(new[] { "1 2 3 4", "5 6 7" }, Lines(register, "displayParamsSend"));
         }
     }
 }
