@@ -61,8 +61,9 @@ namespace Example
                     return 0;
                 case "selected":
                     DataTable selected = plu.Clone();
+                    string[] ids = args[2].Split(',');
                     foreach (DataRow row in plu.Rows)
-                        if (args[2].Split(',').Contains(row[0].ToString()))
+                        if (ids.Contains(row[0].ToString()))
                             selected.ImportRow(row);
                     return Report(client.SendSelected(client.DataSet, selected, Neo101.PLUTABLE));
                 case "import":
