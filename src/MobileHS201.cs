@@ -69,10 +69,10 @@ namespace Modules.NEO
 
 		protected virtual DataTable ReadRemoteLogin(DataTable tab, string what)
 		{
-			// The device reply is not used. The caller receives an unchanged copy of the input
-			// table.
-			Get(ordersReadAll["remoteLogin"], null, null);
-			return tab.Copy();
+			// One row per reply record, in the input table's layout.
+			DataTable retTable = tab.Clone();
+			ListToDataTable(Get(ordersReadAll["remoteLogin"], null, null), retTable);
+			return retTable;
 		}
 
 		/// <summary>

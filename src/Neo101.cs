@@ -1077,6 +1077,7 @@ namespace Modules.NEO
             List<IList<object>> setsList = new List<IList<object>>();
             List<IList<object>> eanList = new List<IList<object>>();
             List<int> plusIndex = new List<int>();
+            List<int> eanIndex = new List<int>();
             List<int> setsIndex = new List<int>();
 
             string typeColumn = PLUTABLE.GetColumnName(TYPECOLUMN);
@@ -1092,6 +1093,9 @@ namespace Modules.NEO
                         plusList.Add(GetPLUList(plu));
                         AddKodyDodatkowe(dataSet.Tables[EANTABLE], plu, eanList);
                         plusIndex.Add(i);
+                        // Only a PLU with extra barcodes adds a record to eanList.
+                        while (eanIndex.Count < eanList.Count)
+                            eanIndex.Add(i);
                         break;
 
                     case 1:
@@ -1104,16 +1108,22 @@ namespace Modules.NEO
 
             CommResult result;
             // Order matters: barcodes go only after the PLU send succeeds or was skipped, and sets
-            // only after both. When both lists are empty, result is never read inside the block,
-            // so the short-circuit keeps it definitely assigned.
-            if (plusList.Count > 0 && !(result = Send(ordersSend[PLUTABLE], plusList)).IsSuccess
-                || eanList.Count > 0 && !(result = Send(ordersSend[EANTABLE], eanList)).IsSuccess)
+            // only after both.
+            if (plusList.Count > 0 && !(result = Send(ordersSend[PLUTABLE], plusList)).IsSuccess)
             {
                 // Exchanges is 1-based and is mapped through plusIndex. Example: PLUs at rows 1, 3
                 // and 4, failing on the second record, reports row 3. A value of 0 is left
                 // unchanged.
                 if (result.Exchanges > 0)
                     result.Exchanges = plusIndex[result.Exchanges - 1];
+                return result;
+            }
+            if (eanList.Count > 0 && !(result = Send(ordersSend[EANTABLE], eanList)).IsSuccess)
+            {
+                // Barcode records are mapped through eanIndex, the rows of the PLUs that carry
+                // them.
+                if (result.Exchanges > 0)
+                    result.Exchanges = eanIndex[result.Exchanges - 1];
                 return result;
             }
             if (setsList.Count > 0 && !(result = Send(ordersSend[ZESTAWTABLE], setsList)).IsSuccess)

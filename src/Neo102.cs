@@ -307,6 +307,7 @@ namespace Modules.NEO
             // position in pluTable. With row types 1, 0, 0, rowsTranslator is [2, 3]. If the PLU
             // batch fails at exchange 2, the report becomes row 3.
             List<Int32> rowsTranslator = new List<Int32>();
+            List<Int32> kody_rowsTranslator = new List<Int32>();
             List<Int32> eplu_rowsTranslator = new List<Int32>();
             List<Int32> zest_rowsTranslator = new List<Int32>();
             String typeColumnName = DataSetHelper.GetColumnName(PLUTABLE, TYPECOLUMN);
@@ -322,6 +323,9 @@ namespace Modules.NEO
                         plu.Add(GetPLUList(row));
                         AddKodyDodatkowe(dataSet.Tables[EANTABLE], row, kody);
                         rowsTranslator.Add(j);
+                        // Only a PLU with extra barcodes adds a record to kody.
+                        while (kody_rowsTranslator.Count < kody.Count)
+                            kody_rowsTranslator.Add(j);
                         break;
                     case 1:
                         zest.Add(GetZestawList(dataSet.Tables[ZESTAWTABLE], row));
@@ -355,7 +359,7 @@ namespace Modules.NEO
                 if (!cr.IsSuccess)
                 {
                     if (cr.Exchanges > 0)
-                        cr.Exchanges = rowsTranslator[cr.Exchanges - 1];
+                        cr.Exchanges = kody_rowsTranslator[cr.Exchanges - 1];
                     return cr;
                 }
             }

@@ -75,7 +75,7 @@ namespace Modules.NEO
         {
             // The account type from the template's first cell is the request parameter. The reply
             // lacks it, so it is put back at position 0 before the table is filled.
-            object accountType = tab.Rows[0][0] ?? string.Empty;
+            object accountType = tab.Rows[0].IsNull(0) ? string.Empty : tab.Rows[0][0];
             List<IList<object>> list = Get(ordersReadAll["bufParCfg"],
                 new List<IList<object>>() { new List<object>() { accountType } });
 
@@ -94,9 +94,10 @@ namespace Modules.NEO
         /// <returns>Tabela z danymi z Urządzenia do XMLa</returns>
         protected virtual DataTable ReadRemoteLogin(DataTable tab, string what)
         {
-            // The reply is not used. The result is an unchanged copy of the template.
-            Get(ordersReadAll["remoteLogin"], null);
-            return tab.Copy();
+            // One row per reply record, in the template's layout.
+            DataTable retTable = tab.Clone();
+            ListToDataTable(Get(ordersReadAll["remoteLogin"], null), retTable);
+            return retTable;
         }
         /// <summary>
         /// Funkcja odczytująca z urządzenia na podstawie struktury tabeli
@@ -272,6 +273,8 @@ namespace Modules.NEO
             List<IList<object>> wielopaki = new List<IList<object>>();
 
             List<int> pluindmap = new List<int>();
+            List<int> coddlindmap = new List<int>();
+            List<int> priceddlindmap = new List<int>();
             List<int> zestawindmap = new List<int>();
             List<int> wielopakindmap = new List<int>();
 
@@ -288,6 +291,11 @@ namespace Modules.NEO
                         plus.Add(GetPLUList(row));
                         AddKodyDodatkowe(dataSet.Tables[EANTABLE], row, coddl, priceddl);
                         pluindmap.Add(i);
+                        // The barcode and price records this PLU added map back to its row.
+                        while (coddlindmap.Count < coddl.Count)
+                            coddlindmap.Add(i);
+                        while (priceddlindmap.Count < priceddl.Count)
+                            priceddlindmap.Add(i);
                         break;
                     case 1:
                         zestawy.Add(GetZestawList(dataSet.Tables[ZESTAWTABLE], row));
@@ -320,7 +328,7 @@ namespace Modules.NEO
                 if (!res.IsSuccess)
                 {
                     if (res.Exchanges > 0)
-                        res.Exchanges = pluindmap[res.Exchanges - 1];
+                        res.Exchanges = coddlindmap[res.Exchanges - 1];
                     return res;
                 }
             }
@@ -332,7 +340,7 @@ namespace Modules.NEO
                 if (!res.IsSuccess)
                 {
                     if (res.Exchanges > 0)
-                        res.Exchanges = pluindmap[res.Exchanges - 1];
+                        res.Exchanges = priceddlindmap[res.Exchanges - 1];
                     return res;
                 }
             }

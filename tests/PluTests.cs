@@ -125,6 +125,19 @@ namespace Tests
             selected.ImportRow(document.Tables["PLUcodes"].Rows[2]);
             Assert.True(neo.SendSelected(document, selected, "PLUcodes").IsSuccess);
             Assert.Equal(new[] { "2 PLU2 590 3.5 0 0 1 0 1 0 0 False 0 False" }, Lines(register, "PLUcodesSend"));
+
+            // A refused barcode or barcode price record reports the row of the PLU that carries it.
+            document.Tables["PLUcodes"].Columns.Add("notatnik", typeof(string));
+            document.Tables["PLUEAN"].Columns.Add("price", typeof(double));
+            document.Tables["PLUEAN"].Rows.Clear();
+            foreach (string barcode in new[] { "E3", "E4", "E5" })
+                document.Tables["PLUEAN"].Rows.Add(2, barcode, 1.5);
+            Revo101 revo = Module<Revo101>(document, register);
+            register.Refuse["PLUEANSend"] = 1;
+            Assert.Equal(new[] { 3, 3, 3 }, new POSClient[] { neo, Module<Neo102>(document, register), revo }.Select(module => module.SendAll(document, "PLUcodes").Exchanges));
+            register.Refuse.Clear();
+            register.Refuse["BarcodePriceSet"] = 3;
+            Assert.Equal(3, revo.SendAll(document, "PLUcodes").Exchanges);
         }
 
         [Fact]

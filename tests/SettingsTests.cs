@@ -26,13 +26,16 @@ namespace Tests
             document.AddTable("PTU", "ptu:d*4", new object[] { 0.0, 0.0, 0.0, 0.0 });
             document.AddTable("header", "content:s bold:b underline:b", new object[] { "old", false, false }, new object[] { "old", false, false }, new object[] { "old", true, true });
             document.AddTable("cashiers", Cashiers);
+            document.AddTable("remoteLogin", "enabled:b login:s", new object[] { false, "old" });
             Register register = Register("PTUGet", new object[] { 2300, 800, 65534, 65535 })
                 .With("headerGet", new object[] { 5, "SHOP", 4, "STREET" })
-                .With("cashiersGet", new object[] { 1, "ANNA", "1234", 1, 0, 5 | 1 << 13, 17, 2 });
+                .With("cashiersGet", new object[] { 1, "ANNA", "1234", 1, 0, 5 | 1 << 13, 17, 2 })
+                .With("remoteLoginGet", new object[] { true, "SERWIS" });
 
             DataTable ptu = Read<Neo101>(document, register, "PTU");
             DataTable header = Read<Neo101>(document, register, "header");
             DataRow cashier = Read<Neo101>(document, register, "cashiers").Rows[0];
+            DataTable[] logins = { Read<MobileHS201>(document, register, "remoteLogin"), Read<Revo101>(document, register, "remoteLogin") };
 
             Assert.Equal(new object[] { 23.0, 8.0, 100.0, 101.0 }, ptu.Rows[0].ItemArray);
             Assert.Equal(new object[] { "SHOP", true, true }, header.Rows[0].ItemArray);
@@ -42,6 +45,7 @@ namespace Tests
             Assert.Equal(new[] { 0, 2, 13 }, Enumerable.Range(0, 14).Where(i => (bool)cashier["rabat" + i]));
             Assert.Equal(new[] { 0, 4 }, Enumerable.Range(0, 5).Where(i => (bool)cashier["narzut" + i]));
             Assert.Equal(2, cashier["section"]);
+            Assert.Equal(new[] { "True SERWIS", "True SERWIS" }, logins.Select(login => Lines(login).Single()));
         }
 
         [Fact]
