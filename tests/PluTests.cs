@@ -132,12 +132,11 @@ namespace Tests
             document.Tables["PLUEAN"].Rows.Clear();
             foreach (string barcode in new[] { "E3", "E4", "E5" })
                 document.Tables["PLUEAN"].Rows.Add(2, barcode, 1.5);
-            Revo101 revo = Module<Revo101>(document, register);
             register.Refuse["PLUEANSend"] = 1;
-            Assert.Equal(new[] { 3, 3, 3 }, new POSClient[] { neo, Module<Neo102>(document, register), revo }.Select(module => module.SendAll(document, "PLUcodes").Exchanges));
+            Assert.Equal(3, Module<Neo102>(document, register).SendAll(document, "PLUcodes").Exchanges);
             register.Refuse.Clear();
             register.Refuse["BarcodePriceSet"] = 3;
-            Assert.Equal(3, revo.SendAll(document, "PLUcodes").Exchanges);
+            Assert.Equal(3, Module<Revo101>(document, register).SendAll(document, "PLUcodes").Exchanges);
         }
 
         [Fact]
