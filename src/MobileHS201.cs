@@ -69,10 +69,8 @@ namespace Modules.NEO
 
 		protected virtual DataTable ReadRemoteLogin(DataTable tab, string what)
 		{
-			// One row per reply record, in the input table's layout.
-			DataTable retTable = tab.Clone();
-			ListToDataTable(Get(ordersReadAll["remoteLogin"], null, null), retTable);
-			return retTable;
+			// The plain table read: one row per reply record, in the input table's layout.
+			return base.GetAll(tab, what);
 		}
 
 		/// <summary>

@@ -94,10 +94,8 @@ namespace Modules.NEO
         /// <returns>Tabela z danymi z Urządzenia do XMLa</returns>
         protected virtual DataTable ReadRemoteLogin(DataTable tab, string what)
         {
-            // One row per reply record, in the template's layout.
-            DataTable retTable = tab.Clone();
-            ListToDataTable(Get(ordersReadAll["remoteLogin"], null), retTable);
-            return retTable;
+            // The plain table read: one row per reply record, in the template's layout.
+            return base.GetAll(tab, what);
         }
         /// <summary>
         /// Funkcja odczytująca z urządzenia na podstawie struktury tabeli
