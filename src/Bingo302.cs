@@ -359,7 +359,7 @@ namespace Modules.NEO
 				CommResult result;
 				// All items go in one call. On failure, the exchange count is translated from
 				// sent-item order to table row order.
-				if (!(result=Send(ordersSend[PLUTABLE].ToString(), pluRangeList)).IsSuccess)
+				if (!(result=Send(ordersSend[PLUTABLE], pluRangeList)).IsSuccess)
 				{
 					// Ustaw właściwy numer wymiany sesji numerycznej
 					if (result.Exchanges > 0) result.Exchanges = exchangeNumber[result.Exchanges - 1];
@@ -424,7 +424,7 @@ namespace Modules.NEO
 				data.Add(verticalStretch ? 2 : 0 );
 				data.Add(content);
 			}
-			return Send(ordersSend[table.TableName].ToString(), new List<IList<object>>() { data });
+			return Send(ordersSend[table.TableName], new List<IList<object>>() { data });
 		}
 
 		/// <summary>
@@ -435,7 +435,7 @@ namespace Modules.NEO
 		protected override DataTable GetHeader(DataTable intab)
 		{
 			const int ATTRIBSIZE = 2;
-			List<IList<object>> list = Get(ordersReadAll[intab.TableName].ToString(), null);
+			List<IList<object>> list = Get(ordersReadAll[intab.TableName], null);
 			// The number of rows comes from the copied dataSet table. The device reply only fills
 			// them in.
 			DataTable tab = dataSet.Tables[intab.TableName].Copy();

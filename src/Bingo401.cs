@@ -55,7 +55,7 @@ namespace Modules.NEO
 			// statusEJ answers are merged into a single row instead of one row per list.
 			if (what == "statusEJ")
 			{
-				List<IList<object>> answer = Get(ordersReadAll[what].ToString(), null);
+				List<IList<object>> answer = Get(ordersReadAll[what], null);
 
 				return DataSetHelper.MergeListsIntoRow(table, answer);
 			}

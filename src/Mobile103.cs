@@ -88,7 +88,7 @@ namespace Modules.NEO
             {
                 // The reply lines for the EJ status are merged into a single row. Other tabs go to
                 // the base model.
-                return (table.MergeListsIntoRow(Get(ordersReadAll[what].ToString(), null)));
+                return (table.MergeListsIntoRow(Get(ordersReadAll[what], null)));
             }
             return base.GetAll(table, what);
         }

@@ -71,7 +71,7 @@ namespace Modules.NEO
         public Neo101()
             : base()
         {
-            strName = ((LinkBase)Neo101Link.Create()).Name;
+            strName = Neo101Link.Create().Name;
         }
         
         #endregion constructors
@@ -96,7 +96,7 @@ namespace Modules.NEO
         public override DeviceVersion[] GetSupportedDevices()
         {
             // Only devices whose name contains "NEO" (case-sensitive) are offered.
-            return ((LinkBase)POSLink).SupportedDevices.Where(a => a.Name.Contains("NEO")).ToArray();
+            return POSLink.SupportedDevices.Where(a => a.Name.Contains("NEO")).ToArray();
         }
         #endregion public props
 
@@ -318,7 +318,7 @@ namespace Modules.NEO
 			foreach (int count in counts)
 			{
 				var row2 = new List<object>(count);
-				row.CopyToList(start, (IList<object>)row2, count);
+				row.CopyToList(start, row2, count);
 				start += count;
 				items.Add(row2);
 			}			

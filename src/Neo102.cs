@@ -344,7 +344,7 @@ namespace Modules.NEO
             // table with nothing to send succeeds without any exchange.
             if (plu.Count > 0)
             {
-                cr = Send(ordersSend[PLUTABLE].ToString(), plu);
+                cr = Send(ordersSend[PLUTABLE], plu);
                 if (!cr.IsSuccess)
                 {
                     // An Exchanges value of 0 names no record, so it is returned unchanged.
@@ -355,7 +355,7 @@ namespace Modules.NEO
             }
             if (kody.Count > 0)
             {
-                cr = Send(ordersSend[EANTABLE].ToString(), kody);
+                cr = Send(ordersSend[EANTABLE], kody);
                 if (!cr.IsSuccess)
                 {
                     if (cr.Exchanges > 0)
@@ -365,7 +365,7 @@ namespace Modules.NEO
             }
             if (zest.Count > 0)
             {
-                cr = Send(ordersSend[ZESTAWTABLE].ToString(), zest);
+                cr = Send(ordersSend[ZESTAWTABLE], zest);
                 if (!cr.IsSuccess)
                 {
                     if (cr.Exchanges > 0)
@@ -469,7 +469,7 @@ namespace Modules.NEO
             List<IList<Object>> zId = list.FindAll(elem => 1.Equals(elem[4]));
             List<IList<Object>> zest;
             if (zId.Count > 0)
-                zest = Get(ordersReadAll[ZESTAWTABLE].ToString(), zId, null);
+                zest = Get(ordersReadAll[ZESTAWTABLE], zId, null);
             else
                 zest = new List<IList<Object>>();
             DataSet ds = new DataSet();

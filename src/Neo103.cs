@@ -68,7 +68,7 @@ namespace Modules.NEO
             // swaps columns 0 and 1.
             DataRow row = table.Rows[0];
             IList<Object> list = new List<Object>{ row[1], row[0], row[2], row[3], row[4] };
-            return Send(ordersSend["Currency"].ToString(), new List<IList<Object>> { list });
+            return Send(ordersSend["Currency"], new List<IList<Object>> { list });
         }
 
         protected virtual DataTable CurrencyRead(DataTable table, String what)
@@ -76,7 +76,7 @@ namespace Modules.NEO
             // The current first row is sent as the read parameters.
             IList<Object> label = new List<Object>(table.Rows[0].ItemArray);
             List<IList<Object>> list = new List<IList<object>> { label };
-            List<IList<object>> items = Get(ordersReadAll[what].ToString(), list, null);
+            List<IList<object>> items = Get(ordersReadAll[what], list, null);
             DataTable tab = table.Copy();
             // Every column of the copy is reset to its default value. Only column 0 is taken from
             // the first reply field, and the rest of the reply is not used. The reply needs at

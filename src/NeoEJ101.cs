@@ -62,7 +62,7 @@ namespace Modules.NEO
             // a single row of the table, and other tables go to Neo103.
             if (what == "statusEJ")
             {
-                return DataSetHelper.MergeListsIntoRow(table, Get(ordersReadAll[what].ToString(), null));
+                return DataSetHelper.MergeListsIntoRow(table, Get(ordersReadAll[what], null));
             }
             else
                 return base.GetAll(table, what);

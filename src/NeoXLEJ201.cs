@@ -73,25 +73,25 @@ namespace Modules.NEO
             // by their own parsers. Any other tab falls back to the base model.
             if (what == "extPrnParams")
             {
-                return ReadFromList(table, ordersReadAll[@what].ToString(), null);
+                return ReadFromList(table, ordersReadAll[@what], null);
             }
             if (what == PRICEVERCFGTABLE)
             {
                 // Price checker rows may come back shorter, so they are padded to the full width
                 // before the table is filled.
-                return ReadFromList(table, ordersReadAll[@what].ToString(), AddOptionalVerifierFields);
+                return ReadFromList(table, ordersReadAll[@what], AddOptionalVerifierFields);
             }
             if (what == "scannerParams")
             {
-                return ReadFromList(table, ordersReadAll[@what].ToString(), null);
+                return ReadFromList(table, ordersReadAll[@what], null);
             }
             if (what == "scaleParams")
             {
-                return ReadFromList(table, ordersReadAll[@what].ToString(), null);
+                return ReadFromList(table, ordersReadAll[@what], null);
             }
             if (what == "multiplexerParams")
             {
-                return ReadFromList(table, ordersReadAll[@what].ToString(), null);
+                return ReadFromList(table, ordersReadAll[@what], null);
             }
             if (what == "AutoPTU")
             {
@@ -181,7 +181,7 @@ namespace Modules.NEO
         {
             if (@where == "extPrnParams")
             {
-                return SendAll(ordersSend[@where].ToString(), table);
+                return SendAll(ordersSend[@where], table);
             }
             if (@where == PRICEVERCFGTABLE)
             {
@@ -191,11 +191,11 @@ namespace Modules.NEO
             }
             if (@where == "scannerParams")
             {
-                return SendAll(ordersSend[@where].ToString(), table);
+                return SendAll(ordersSend[@where], table);
             }
             if (@where == "scaleParams")
             {
-                return SendAll(ordersSend[@where].ToString(), table);
+                return SendAll(ordersSend[@where], table);
             }
             if (@where == STORECFGTABLE)
             {
@@ -221,7 +221,7 @@ namespace Modules.NEO
             IList<Object> order = new List<Object>();
             row.CopyToList(0, order, 1);
             order.Add(0);
-            return Send(ordersSend["userAuthParams"].ToString(), new List<IList<object>>() { order });
+            return Send(ordersSend["userAuthParams"], new List<IList<object>>() { order });
         }
         protected virtual CommResult SendStoreParams(DataTable table)
         {
@@ -233,7 +233,7 @@ namespace Modules.NEO
             row.CopyToList(0, rowShop, 3);
             row.CopyToList(6, rowShop, 1);
             row.CopyToList(3, rowWarh, 3);
-            return Send(ordersSend[STORECFGTABLE].ToString(), new List<IList<object>>() { rowShop, rowWarh });
+            return Send(ordersSend[STORECFGTABLE], new List<IList<object>>() { rowShop, rowWarh });
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace Modules.NEO
             }
             // Columns 8 and 9 are appended after the seven rates, which gives ten fields.
             row.CopyToList(8, ln, 2);
-            return Send(ordersSend["AutoPTU"].ToString(), new List<IList<object>> { ln });
+            return Send(ordersSend["AutoPTU"], new List<IList<object>> { ln });
         }
 
         protected virtual IList<object> WritePriceVerifierRow(DataRow row, IList<object> list)

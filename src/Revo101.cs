@@ -40,9 +40,9 @@ namespace Modules.NEO
         protected override DataTable GetAll(DataTable table, string what)
         {
             if (what == "discntCardAuthCfg")
-                return ReadFromList(table, ordersReadAll[what].ToString(), ReadDiscntCardAuthRow);
+                return ReadFromList(table, ordersReadAll[what], ReadDiscntCardAuthRow);
             if (what == "pcconnParams")
-                return ReadFromList(table, ordersReadAll[what].ToString());
+                return ReadFromList(table, ordersReadAll[what]);
             if (what == "authTerminalCodes")
             {
                 return ReadAuthTerminalCodes(table, what);
@@ -50,7 +50,7 @@ namespace Modules.NEO
             if (what == "bufParCfg")
                 return ReadBufParCfg(table, what);
             if (what == "reminders")
-                return ReadFromList(table, ordersReadAll[what].ToString());
+                return ReadFromList(table, ordersReadAll[what]);
             if (what == "remoteLogin")
                 return ReadRemoteLogin(table, what);
             if (what == "pluStats")
@@ -229,7 +229,7 @@ namespace Modules.NEO
             DataSetHelper.CopyToList(row, 1, list, 5);
             DataSetHelper.CopyToList(row, 0, list, 1);
 
-            return Send(ordersSend["bufParCfg"].ToString(), new List<IList<object>>() { list });
+            return Send(ordersSend["bufParCfg"], new List<IList<object>>() { list });
         }
 
         protected virtual IList<object> WriteDiscntCardAuthRow(DataRow row, IList<object> list)
@@ -310,7 +310,7 @@ namespace Modules.NEO
             // multipacks. The first failure stops the rest.
             if (plus.Count > 0)
             {
-                CommResult res = Send(ordersSend[PLUTABLE].ToString(), plus);
+                CommResult res = Send(ordersSend[PLUTABLE], plus);
                 if (!res.IsSuccess)
                 {
                     // Exchanges is treated as a 1-based position in the failed batch and replaced
@@ -322,7 +322,7 @@ namespace Modules.NEO
             }
             if (coddl.Count > 0)
             {
-                CommResult res = Send(ordersSend[EANTABLE].ToString(), coddl);
+                CommResult res = Send(ordersSend[EANTABLE], coddl);
                 if (!res.IsSuccess)
                 {
                     if (res.Exchanges > 0)
@@ -344,7 +344,7 @@ namespace Modules.NEO
             }
             if (zestawy.Count > 0)
             {
-                CommResult res = Send(ordersSend[ZESTAWTABLE].ToString(), zestawy);
+                CommResult res = Send(ordersSend[ZESTAWTABLE], zestawy);
                 if (!res.IsSuccess)
                 {
                     if (res.Exchanges > 0)
@@ -403,14 +403,14 @@ namespace Modules.NEO
             {
                 // Int32.Equals(object) is true only for a boxed int 1, so elem[4] must be an int
                 // for a set to be found.
-                return Convert.ToInt32(1).Equals(elem[4]);
+                return 1.Equals(elem[4]);
             });
             List<IList<object>> wynikZestawy;
             if (zestawList.Count > 0)
             {
                 // Only set records are sent to read their contents. With none, the read is
                 // skipped.
-                wynikZestawy = Get(ordersReadAll[ZESTAWTABLE].ToString(), zestawList);
+                wynikZestawy = Get(ordersReadAll[ZESTAWTABLE], zestawList);
             }
             else
             {
