@@ -388,10 +388,10 @@ namespace Modules.NEO
 		/// <returns>True if deserialization is possible otherwise false.</returns>
 		protected override bool ReadPLURow(DataRow row, IList<object> items)
 		{
-			// items[4] selects the layout. With 0, items 4 to 13 go to columns 3 to 12. With 1,
-			// item 4 goes to column 3 and items 5 to 7 go to columns 10 to 12. Any other value
-			// writes only nothing and still returns true.
-			switch((int) items[4])
+			// items[TYPEPOSITION] selects the layout. With 0, items 4 to 13 go to columns 3 to 12.
+			// With 1, item 4 goes to column 3 and items 5 to 7 go to columns 10 to 12. Any other
+			// value writes only nothing and still returns true.
+			switch((int) items[TYPEPOSITION])
 			{
 				case 0:
 					DataSetHelper.CopyToRow(row, 0, items, 0, 3);

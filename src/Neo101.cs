@@ -633,7 +633,7 @@ namespace Modules.NEO
                 case 2:
                 case 51:
                 case 102:
-                    return WritePLUReportRow(report, 2, GetTYPRAP(rapID), rapZakres, row, list);
+                    return WritePLUReportRow(report, IDRAP_ZESTAWY, GetTYPRAP(rapID), rapZakres, row, list);
                 case 3:
                 case 55:
                 case 108:
@@ -1304,7 +1304,7 @@ namespace Modules.NEO
             // Type 0 copies fields 0–13 to columns 0–13. Type 1 copies fields 0–4 to columns 0–4
             // and fields 5–7 to columns 11–13. Any other type still adds a row, holding only
             // column defaults, because this always returns true.
-            switch ((int)items[4])
+            switch ((int)items[TYPEPOSITION])
             {
                 case 0:
                     {

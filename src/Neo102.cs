@@ -466,7 +466,7 @@ namespace Modules.NEO
             // The match needs a boxed Int32 of 1 in field 4, because 1.Equals is false for other
             // numeric types. Set contents are requested only when at least one set exists, with
             // those records as parameters.
-            List<IList<Object>> zId = list.FindAll(elem => 1.Equals(elem[4]));
+            List<IList<Object>> zId = list.FindAll(elem => 1.Equals(elem[TYPEPOSITION]));
             List<IList<Object>> zest;
             if (zId.Count > 0)
                 zest = Get(ordersReadAll[ZESTAWTABLE], zId, null);
@@ -493,10 +493,10 @@ namespace Modules.NEO
         {
             // Field 4 holds the PLU type and must be a boxed Int32 for the cast. A type other than
             // 0, 1 or 2 copies only the last field.
-            switch ((Int32)items[4])
+            switch ((Int32)items[TYPEPOSITION])
             {
                 case 0:
-                    DataSetHelper.CopyToRow(row, 0, items, 0, 14);
+                    DataSetHelper.CopyToRow(row, 0, items, 0, EANCOUNTPOSITION);
                     break;
                 case 1:
                     // A set keeps fields 0..4, and fields 5..7 go to columns 11..13.

@@ -401,9 +401,9 @@ namespace Modules.NEO
             // Zestawy
             List<IList<object>> zestawList = list.FindAll(delegate(IList<object> elem)
             {
-                // Int32.Equals(object) is true only for a boxed int 1, so elem[4] must be an int
-                // for a set to be found.
-                return 1.Equals(elem[4]);
+                // Int32.Equals(object) is true only for a boxed int 1, so the type field must be an
+                // int for a set to be found.
+                return 1.Equals(elem[TYPEPOSITION]);
             });
             List<IList<object>> wynikZestawy;
             if (zestawList.Count > 0)
@@ -433,9 +433,9 @@ namespace Modules.NEO
             HashSet<string> eansWithMultiData = new HashSet<string>();
             // Plain PLU records (type 0) hold the count of extra barcodes at index 14 and the
             // barcodes from index 15 on.
-            foreach (IList<object> elem in list.Where(elem => (int)elem[4] == 0 && (int)elem[14] > 0))
+            foreach (IList<object> elem in list.Where(elem => (int)elem[TYPEPOSITION] == 0 && (int)elem[EANCOUNTPOSITION] > 0))
             {
-                var extraCodesCount = (int)elem[14];
+                var extraCodesCount = (int)elem[EANCOUNTPOSITION];
                 for (int i = 0; i < extraCodesCount; i++)
                 {
                     eansWithMultiData.Add((string)elem[15 + i]);
@@ -469,9 +469,9 @@ namespace Modules.NEO
 
             foreach (IList<object> elem in list)
             {
-                if ((int)elem[4] == 0)
+                if ((int)elem[TYPEPOSITION] == 0)
                 {
-                    var extraCodesCount = (int) elem[14];
+                    var extraCodesCount = (int)elem[EANCOUNTPOSITION];
                     for (int i = 0; i < extraCodesCount; i++)
                     {
                         DataRow row = retTable.NewRow();
@@ -493,13 +493,13 @@ namespace Modules.NEO
 
         protected override bool ReadPLURow(DataRow row, IList<object> items)
         {
-            // items[4] is the record type. Type 2 records produce no row.
-            int type = (int)items[4];
+            // items[TYPEPOSITION] is the record type. Type 2 records produce no row.
+            int type = (int)items[TYPEPOSITION];
             if (type == 2)
                 return false;
 
             if (type == 0)
-                DataSetHelper.CopyToRow(row, 0, items, 0, 14);
+                DataSetHelper.CopyToRow(row, 0, items, 0, EANCOUNTPOSITION);
             else if (type == 1)
             {
                 // Set records fill only columns 0-4 and 11-13.
