@@ -150,29 +150,29 @@ namespace Modules.NEO
 			list.Add( "" );
 
 			//'Uprawnienia'
-			int rigths = 0;
+			int rights = 0;
 			int mask = 1;
 
 			// Columns 3 to 19 become bits 0 to 16. For example, if only columns 3 and 5 are true,
 			// the value is 1 + 4 = 5. Each column must hold a bool, or the cast throws.
 			for ( int i=0; i<17; i++ )
 			{
-				rigths += (bool) row[ 3+i ] ? mask : 0;
+				rights += (bool) row[ 3+i ] ? mask : 0;
 				mask <<= 1;
 			}
-			list.Add( rigths );
+			list.Add( rights );
 
 			//'Dodatkowe uprawnienia'
-			int extRigths = 0;
+			int extRights = 0;
 			mask = 1;
 
 			// Columns 20 to 24 become bits 0 to 4 of the extra rights value.
 			for ( int i=0; i<5; i++ )
 			{
-				extRigths += (bool) row[ 20+i ] ? mask : 0;
+				extRights += (bool) row[ 20+i ] ? mask : 0;
 				mask <<= 1;
 			}
-			list.Add( extRigths );
+			list.Add( extRights );
 
 			//'Numery sekcji'
 			DataSetHelper.CopyToList(row, 25, list, 2);
@@ -191,26 +191,26 @@ namespace Modules.NEO
 			DataSetHelper.CopyToRow(row, 0, list, 0, 3);
 
 			//'Uprawnienia'
-			int rigths = Convert.ToInt32( list[5] );
+			int rights = Convert.ToInt32( list[5] );
 			// list[3] and list[4] are the padding strings and are not read. Bit k of list[5] sets
 			// column 3 + k.
 			int mask = 1;
 
 			for ( int i=0; i<17; i++ )
 			{
-				row[ 3+i ] = (rigths & mask) == mask;
+				row[ 3+i ] = (rights & mask) == mask;
 				mask <<= 1;
 			}
 
 			//'Dodatkowe uprawnienia'
-			rigths = Convert.ToInt32( list[6] );
+			rights = Convert.ToInt32( list[6] );
 			// Bit k of list[6] sets column 20 + k. The two section numbers then come from list[7]
 			// and list[8].
 			mask = 1;
 
 			for ( int i=0; i<5; i++ )
 			{
-				row[ 20+i ] = (rigths & mask) == mask;
+				row[ 20+i ] = (rights & mask) == mask;
 				mask <<= 1;
 			}
 

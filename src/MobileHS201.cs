@@ -89,27 +89,27 @@ namespace Modules.NEO
 			list.Add( "" );
 
 			//'Uprawnienia'
-			int rigths = 0;
+			int rights = 0;
 			int mask = 1;
 
 			// Columns 3 to 19 map to bits 0 to 16. For example, columns 3 and 4 true gives 3.
 			for ( int i=0; i<17; i++ )
 			{
-				rigths += (bool) row[ 3+i ] ? mask : 0;
+				rights += (bool) row[ 3+i ] ? mask : 0;
 				mask <<= 1;
 			}
-			list.Add( rigths );
+			list.Add( rights );
 
 			//'Dodatkowe uprawnienia'
-			int extRigths = 0;
+			int extRights = 0;
 			mask = 1;
 
 			for ( int i=0; i<5; i++ )
 			{
-				extRigths += (bool) row[ 20+i ] ? mask : 0;
+				extRights += (bool) row[ 20+i ] ? mask : 0;
 				mask <<= 1;
 			}
-			list.Add( extRigths );
+			list.Add( extRights );
 
 			//'Numery sekcji'
 			DataSetHelper.CopyToList(row, 25, list, 1);
@@ -132,24 +132,24 @@ namespace Modules.NEO
 			DataSetHelper.CopyToRow(row, 0, list, 0, 3);
 
 			//'Uprawnienia'
-			int rigths = Convert.ToInt32( list[5] );
+			int rights = Convert.ToInt32( list[5] );
 			// The padding at list[3..4] is skipped. Later, only the single section number at
 			// list[7] is read, and the limit at list[8] is ignored.
 			int mask = 1;
 
 			for ( int i=0; i<17; i++ )
 			{
-				row[ 3+i ] = (rigths & mask) == mask;
+				row[ 3+i ] = (rights & mask) == mask;
 				mask <<= 1;
 			}
 
 			//'Dodatkowe uprawnienia'
-			rigths = Convert.ToInt32( list[6] );
+			rights = Convert.ToInt32( list[6] );
 			mask = 1;
 
 			for ( int i=0; i<5; i++ )
 			{
-				row[ 20+i ] = (rigths & mask) == mask;
+				row[ 20+i ] = (rights & mask) == mask;
 				mask <<= 1;
 			}
 

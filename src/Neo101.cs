@@ -317,10 +317,10 @@ namespace Modules.NEO
 			int start = 0;
 			foreach (int count in counts)
 			{
-				var row2 = new List<object>(count);
-				row.CopyToList(start, row2, count);
+				var slice = new List<object>(count);
+				row.CopyToList(start, slice, count);
 				start += count;
-				items.Add(row2);
+				items.Add(slice);
 			}			
             return Send(ordersSend[table.TableName], items);
 		}
@@ -1227,14 +1227,14 @@ namespace Modules.NEO
         {
             // int.Equals(object) is true only for a boxed Int32 equal to 1, so a type field boxed
             // as another numeric type never counts as a set here.
-            List<IList<object>> setsIndexes = list.FindAll(elem => {return 1.Equals(elem[TYPEPOSITION]);});
+            List<IList<object>> setRecords = list.FindAll(elem => {return 1.Equals(elem[TYPEPOSITION]);});
             List<IList<object>> setsList;
-            if (setsIndexes.Count > 0)
+            if (setRecords.Count > 0)
             {
                 // Set contents are read only for the type-1 records, and those records are passed
                 // to the read order. With no sets, no request is made and the set table comes back
                 // empty.
-                setsList = base.Get(ordersReadAll[ZESTAWTABLE], setsIndexes);
+                setsList = base.Get(ordersReadAll[ZESTAWTABLE], setRecords);
             }
             else
             {

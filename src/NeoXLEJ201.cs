@@ -411,21 +411,21 @@ namespace Modules.NEO
             string[] columnNames = { "neoType", "id_unique", "name" };
             row.CopyToList(row.Table.TableName, list, columnNames);
 
-            int tempInt;
+            int typParam;
             // Column 2 holds the type and must be an int. For types 0 and 1 the flag column is
             // split into two booleans taken from bit 16 and bit 1, so 17 gives true, true.
             switch ((int)row[2])
             {
                 case 0:
-                    tempInt = (int)row[5];
-                    list.Add((tempInt & 16) == 16);
-                    list.Add((tempInt & 1) == 1);
+                    typParam = (int)row[5];
+                    list.Add((typParam & 16) == 16);
+                    list.Add((typParam & 1) == 1);
                     list.Add((row[6]));
                     break;
                 case 1:
-                    tempInt = (int)row[7];
-                    list.Add((tempInt & 16) == 16);
-                    list.Add((tempInt & 1) == 1);
+                    typParam = (int)row[7];
+                    list.Add((typParam & 16) == 16);
+                    list.Add((typParam & 1) == 1);
                     list.Add((int)(row[8]) == 1);
                     // Columns 9..21 follow.
                     row.CopyToList(9, list, 13);

@@ -29,11 +29,11 @@ namespace Modules.NEO
         {
             get
             {
-                List<string> temp = base.DontInheritTables;
+                List<string> tables = base.DontInheritTables;
                 // discntParams is kept out of inheritance for this device, in addition to the base
                 // list.
-                temp.Add("discntParams");
-                return temp;
+                tables.Add("discntParams");
+                return tables;
             }
         }
 
@@ -266,13 +266,13 @@ namespace Modules.NEO
         {
             List<IList<object>> plus = new List<IList<object>>();
             List<IList<object>> zestawy = new List<IList<object>>();
-            List<IList<object>> coddl = new List<IList<object>>();
-            List<IList<object>> priceddl = new List<IList<object>>();
+            List<IList<object>> kody = new List<IList<object>>();
+            List<IList<object>> ceny = new List<IList<object>>();
             List<IList<object>> wielopaki = new List<IList<object>>();
 
             List<int> pluindmap = new List<int>();
-            List<int> coddlindmap = new List<int>();
-            List<int> priceddlindmap = new List<int>();
+            List<int> kodyindmap = new List<int>();
+            List<int> cenyindmap = new List<int>();
             List<int> zestawindmap = new List<int>();
             List<int> wielopakindmap = new List<int>();
 
@@ -287,13 +287,13 @@ namespace Modules.NEO
                 {
                     case 0:
                         plus.Add(GetPLUList(row));
-                        AddKodyDodatkowe(dataSet.Tables[EANTABLE], row, coddl, priceddl);
+                        AddKodyDodatkowe(dataSet.Tables[EANTABLE], row, kody, ceny);
                         pluindmap.Add(i);
                         // The barcode and price records this PLU added map back to its row.
-                        while (coddlindmap.Count < coddl.Count)
-                            coddlindmap.Add(i);
-                        while (priceddlindmap.Count < priceddl.Count)
-                            priceddlindmap.Add(i);
+                        while (kodyindmap.Count < kody.Count)
+                            kodyindmap.Add(i);
+                        while (cenyindmap.Count < ceny.Count)
+                            cenyindmap.Add(i);
                         break;
                     case 1:
                         zestawy.Add(GetZestawList(dataSet.Tables[ZESTAWTABLE], row));
@@ -320,25 +320,24 @@ namespace Modules.NEO
                     return res;
                 }
             }
-            if (coddl.Count > 0)
+            if (kody.Count > 0)
             {
-                CommResult res = Send(ordersSend[EANTABLE], coddl);
+                CommResult res = Send(ordersSend[EANTABLE], kody);
                 if (!res.IsSuccess)
                 {
                     if (res.Exchanges > 0)
-                        res.Exchanges = coddlindmap[res.Exchanges - 1];
+                        res.Exchanges = kodyindmap[res.Exchanges - 1];
                     return res;
                 }
             }
-            // priceddl only gains entries together with coddl, so the coddl check also guards this
-            // send.
-            if (coddl.Count > 0)
+            // ceny only gains entries together with kody, so the kody check also guards this send.
+            if (kody.Count > 0)
             {
-                CommResult res = Send("BarcodePriceSet", priceddl);
+                CommResult res = Send("BarcodePriceSet", ceny);
                 if (!res.IsSuccess)
                 {
                     if (res.Exchanges > 0)
-                        res.Exchanges = priceddlindmap[res.Exchanges - 1];
+                        res.Exchanges = cenyindmap[res.Exchanges - 1];
                     return res;
                 }
             }
@@ -441,9 +440,9 @@ namespace Modules.NEO
                     eansWithMultiData.Add((string)elem[15 + i]);
                 }
             }
-            var newsList = eansWithMultiData.Select(ean => (IList<object>)new List<object> { ean }).ToList();
-            var retList = newsList.Count > 0
-                ? Get("BarcodePriceGet", newsList)
+            var eanRequests = eansWithMultiData.Select(ean => (IList<object>)new List<object> { ean }).ToList();
+            var retList = eanRequests.Count > 0
+                ? Get("BarcodePriceGet", eanRequests)
                 : new List<IList<object>>();
 
             DataTable retTable = dataTable.Copy();
@@ -451,20 +450,20 @@ namespace Modules.NEO
 
             // Replies are matched to requests by position, so any count mismatch leaves the table
             // empty rather than pairing the wrong prices.
-            if (newsList.Count != retList.Count)
+            if (eanRequests.Count != retList.Count)
             {
                 POSClient.Log.Error("Odczytaną inną liczbę kodów dodatkowych niż zażądano.");
                 return retTable;
             }
 
-            var eanNewMap = new Dictionary<string, double>();
-            for (int i = 0; i < newsList.Count; i++)
+            var eanPrices = new Dictionary<string, double>();
+            for (int i = 0; i < eanRequests.Count; i++)
             {
-                var ean = newsList[i][0].ToString();
+                var ean = eanRequests[i][0].ToString();
                 var resultElem = retList[i];
                 // A false flag means the barcode has no price of its own, which is stored as 0.0.
                 var newValue = (bool) resultElem[0] ? (double) resultElem[1] : 0.0;
-                eanNewMap[ean] = newValue;
+                eanPrices[ean] = newValue;
             }
 
             foreach (IList<object> elem in list)
@@ -479,7 +478,7 @@ namespace Modules.NEO
                         DataSetHelper.CopyToRow(row, 1, elem, 15 + i, 1);
                         var ean = elem[15 + i].ToString();
                         double newPrice;
-                        if (!eanNewMap.TryGetValue(ean, out newPrice))
+                        if (!eanPrices.TryGetValue(ean, out newPrice))
                         {
                             newPrice = 0.0;
                         }
@@ -557,7 +556,7 @@ namespace Modules.NEO
         protected override bool ReadCashiersRow(DataRow row, IList<object> list)
         {
             DataSetHelper.CopyToRow(row, 0, list, 0, 3);
-            int x = Convert.ToInt32(list[5]);
+            int value = Convert.ToInt32(list[5]);
             int mask = 1;
             // This mirrors WriteCashiersRow: bit 16 of list[5] is ignored and bit 17 feeds column
             // 19.
@@ -565,14 +564,14 @@ namespace Modules.NEO
             {
                 if (i == 16)
                     mask <<= 1;
-                row[3 + i] = (x & mask) == mask;
+                row[3 + i] = (value & mask) == mask;
                 mask <<= 1;
             }
-            x = Convert.ToInt32(list[6]);
+            value = Convert.ToInt32(list[6]);
             mask = 1;
             for (int i = 0; i < 5; i++)
             {
-                row[20 + i] = (x & mask) == mask;
+                row[20 + i] = (value & mask) == mask;
                 mask <<= 1;
             }
             // Items 7-9 follow the two masks. Positions 3 and 4 are not read back.
@@ -612,20 +611,20 @@ namespace Modules.NEO
 
         protected override IList<object> WriteKeysRow(DataRow row, IList<object> list)
         {
-            int tmpType = (int)row[1];
-            if (tmpType == 5001)
+            int type = (int)row[1];
+            if (type == 5001)
             {
                 // The combined type is sent first, then the key number, the reverse of the table
                 // columns.
-                list.Add(tmpType);
+                list.Add(type);
                 list.Add(row[0]);
                 DataSetHelper.CopyToList(row, KEYSTABLE, list, new string[] {
                     "authType", "authName", });
                 return list;
             }
-            if (tmpType == 5021)
+            if (type == 5021)
             {
-                list.Add(tmpType);
+                list.Add(type);
                 list.Add(row[0]);
                 DataSetHelper.CopyToList(row, KEYSTABLE, list, new string[] { "backupType" });
                 return list;
