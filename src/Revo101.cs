@@ -462,8 +462,7 @@ namespace Modules.NEO
                 var ean = eanRequests[i][0].ToString();
                 var resultElem = retList[i];
                 // A false flag means the barcode has no price of its own, which is stored as 0.0.
-                var newValue = (bool) resultElem[0] ? (double) resultElem[1] : 0.0;
-                eanPrices[ean] = newValue;
+                eanPrices[ean] = (bool) resultElem[0] ? (double) resultElem[1] : 0.0;
             }
 
             foreach (IList<object> elem in list)
