@@ -26,6 +26,15 @@ namespace Tests
             return document;
         }
 
+        private static DataSet Revo101Document()
+        {
+            DataSet document = new DataSet();
+            document.AddTable("PLUcodes", Plu + " wielopakIlosc:d PLUNr:i notatnik:s");
+            document.AddTable("PLUEAN", "id_unique:i KodKreskowy:s price:d");
+            document.AddTable("PLUZestaw", "id_unique:i numer:i ilosc:d cena:d");
+            return document;
+        }
+
         private static object[] PluRow(int id, int type, int ptu = 0, string barcode = "590")
         {
             return new object[] { id, "PLU" + id, barcode, 3.5, type, 0.0, 0, 1, 0, 1, ptu, 0, false, 0 };
@@ -58,10 +67,7 @@ namespace Tests
         [Fact]
         public void Revo101ReadsBarcodePricesAndMultipacks()
         {
-            DataSet document = new DataSet();
-            document.AddTable("PLUcodes", Plu + " wielopakIlosc:d PLUNr:i notatnik:s");
-            document.AddTable("PLUEAN", "id_unique:i KodKreskowy:s price:d");
-            document.AddTable("PLUZestaw", "id_unique:i numer:i ilosc:d cena:d");
+            DataSet document = Revo101Document();
             Register register = Register("PLUcodesGet",
                     new object[] { 1, "CHLEB", "590", 3.5, 0, 0.0, 0, 1, 0, 1, 0, 0, false, 0, 2, "E1", "E2", "note" },
                     new object[] { 5, "PACK", "595", 18.0, 3, 0.0, 0, 6.0, 1, 7, 8, 2, 0, true, 1, "pack" })
@@ -80,10 +86,7 @@ namespace Tests
         {
             MemoryAppender log = new MemoryAppender();
             BasicConfigurator.Configure(LogManager.GetRepository(typeof(POSClient).Assembly), log);
-            DataSet document = new DataSet();
-            document.AddTable("PLUcodes", Plu + " wielopakIlosc:d PLUNr:i notatnik:s");
-            document.AddTable("PLUEAN", "id_unique:i KodKreskowy:s price:d");
-            document.AddTable("PLUZestaw", "id_unique:i numer:i ilosc:d cena:d");
+            DataSet document = Revo101Document();
             Register register = Register("PLUcodesGet", new object[] { 1, "CHLEB", "590", 3.5, 0, 0.0, 0, 1, 0, 1, 0, 0, false, 0, 2, "E1", "E2", "" })
                 .With("BarcodePriceGet", new object[] { true, 2.5 });
 
